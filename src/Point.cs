@@ -176,10 +176,11 @@ public class Point : MonoBehaviour
 
 
             // This check is skipped when the player is in the centre, because every other cell
-            // there is adjacent. Diagonals +1,-1 and -1,+1 do not count as adjacent.
+            // there is adjacent. All four diagonals count as adjacent.
             nextToCharacter = this.player.GetPosActual() != new Vector2(1, 1) ?
                 this.player.GetPosActual() + new Vector2(1, 0) == aux || this.player.GetPosActual() + new Vector2(0, 1) == aux || this.player.GetPosActual() + new Vector2(1, 1) == aux ||
-                    this.player.GetPosActual() + new Vector2(-1, 0) == aux || this.player.GetPosActual() + new Vector2(0, -1) == aux || this.player.GetPosActual() + new Vector2(-1, -1) == aux :
+                    this.player.GetPosActual() + new Vector2(-1, 0) == aux || this.player.GetPosActual() + new Vector2(0, -1) == aux || this.player.GetPosActual() + new Vector2(-1, -1) == aux ||
+                    this.player.GetPosActual() + new Vector2(1, -1) == aux || this.player.GetPosActual() + new Vector2(-1, 1) == aux :
                     false;
 
         } while (nextToCharacter);
