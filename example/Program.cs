@@ -220,6 +220,8 @@ public static class Example
         {
             return name + " is not shown or not enabled now";
         }
+        // The click's frame, and the next one, in which a scene that it loads has started.
+        Engine.Frame(FrameLength);
         Engine.Frame(FrameLength);
         return null;
     }
