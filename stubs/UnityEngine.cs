@@ -261,7 +261,7 @@ namespace UnityEngine
                     Collider2D a = colliders[i], b = colliders[j];
                     var d = a.transform.position - b.transform.position;
                     float reach = a.radius + b.radius;
-                    if (reach <= 0 || d.x * d.x + d.y * d.y >= reach * reach) continue;
+                    if (d.x * d.x + d.y * d.y >= reach * reach) continue;
                     now.Add((a, b));
                     if (touching.Contains((a, b))) continue;
                     a.gameObject.SendMessage("OnTriggerEnter2D", b);
