@@ -1,6 +1,7 @@
 // The start: does the engine's part for the game's scripts. It builds the Game scene as the engine
 // would load it, runs frames, feeds typed commands as input and prints what the screen would show.
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using GAF.Core;
@@ -226,20 +227,27 @@ public static class Example
         return null;
     }
 
-    private static string Cell(Vector3 position)
+    /// <summary>
+    /// The board cell (row, column) that the object stands on, or (-1,-1) between cells.
+    /// </summary>
+    public static Vector2 CellOf(Component component)
     {
         for (int row = 0; row < 3; row++)
         {
             for (int column = 0; column < 3; column++)
             {
-                if (Costantes.tablero[row, column].x == position.x && Costantes.tablero[row, column].y == position.y)
+                if (Costantes.tablero[row, column].x == component.transform.position.x && Costantes.tablero[row, column].y == component.transform.position.y)
                 {
-                    return $"({row},{column})";
+                    return new Vector2(row, column);
                 }
             }
         }
-        return "(moving)";
+        return new Vector2(-1, -1);
     }
+
+    public static Point Sweet => Engine.scene.Select(g => g.GetComponent<Point>()).FirstOrDefault(p => p != null);
+
+    public static List<GameObject> Balls => Engine.scene.Where(g => g.tag == "Pelotas").ToList();
 
     /// <summary>
     /// One line of what the screen shows.
@@ -252,13 +260,14 @@ public static class Example
         {
             return $"scene {SceneManager.loaded}: the menu, which this game's code does not hold | {common}";
         }
-        var point = Engine.scene.Select(g => g.GetComponent<Point>()).FirstOrDefault(p => p != null);
+        var point = Sweet;
+        var cell = point == null ? new Vector2(-1, -1) : CellOf(point);
         var gameOver = controller.goCam.GetComponent<GameOver>();
         string sprite = controller.pauseCam.GetComponentInChildren<Pause>().btnSound.GetComponent<tk2dSprite>().spriteName;
         return $"scene {SceneManager.loaded} | {GameStatus.status} | level {GameStatus.level} | score {GameObject.Find("Puntuacion").GetComponent<TextMesh>().text}"
             + $" | player {controller.player.GetComponent<Player>().GetPosActual()}"
-            + $" | sweet {(point == null ? "none" : Cell(point.transform.position) + " " + point.GetComponent<tk2dSprite>().spriteName)}"
-            + $" | balls {Engine.scene.Count(g => g.tag == "Pelotas")}"
+            + $" | sweet {(point == null ? "none" : (cell.x < 0 ? "(moving)" : cell.ToString()) + " " + point.GetComponent<tk2dSprite>().spriteName)}"
+            + $" | balls {Balls.Count}"
             + $" | pause {(controller.pauseCam.activeSelf ? "shown" : "hidden")}"
             + $" | game over {(controller.goCam.activeSelf ? $"shown, score {gameOver.score.text}, best {gameOver.best.text}" : "hidden")}"
             + $" | {common} ({sprite})";

@@ -75,8 +75,7 @@ namespace UnityEngine
         /// </summary>
         public void SendMessage(string method, object value = null)
         {
-            foreach (var component in components.ToList())
-                component.GetType().GetMethod(method, Engine.flags)?.Invoke(component, value == null ? null : new[] { value });
+            foreach (var component in components.ToList()) Engine.Call(component, method, value);
         }
 
         internal GameObject Clone(Transform parent)
@@ -159,7 +158,7 @@ namespace UnityEngine
         private IEnumerator Later(string methodName, float time)
         {
             yield return new WaitForSeconds(time);
-            GetType().GetMethod(methodName, Engine.flags).Invoke(this, null);
+            Engine.Call(this, methodName);
         }
     }
 
@@ -175,8 +174,6 @@ namespace UnityEngine
     /// </summary>
     public static class Engine
     {
-        internal const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
-
         /// <summary>
         /// Every object of the loaded scene, children and inactive ones included.
         /// </summary>
@@ -208,7 +205,11 @@ namespace UnityEngine
 
         private static IEnumerable<Component> Active() => scene.Where(g => g.activeInHierarchy).SelectMany(g => g.components).ToList();
 
-        private static void Call(Component component, string method) => component.GetType().GetMethod(method, flags, Type.EmptyTypes)?.Invoke(component, null);
+        /// <summary>
+        /// Calls the component's method of that name, private ones too, if it has one.
+        /// </summary>
+        internal static void Call(Component component, string method, object value = null) =>
+            component.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.Invoke(component, value == null ? null : new[] { value });
 
         /// <summary>
         /// One frame of the given length: Start, Update, coroutines and timers, triggers, then the
@@ -274,7 +275,7 @@ namespace UnityEngine
         {
             if (obj.destroyed) return;
             if (obj.activeInHierarchy) obj.Disable();
-            obj.transform.parent?.children.Remove(obj.transform);
+            obj.transform.parent = null;
             Forget(obj);
         }
 

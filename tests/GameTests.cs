@@ -6,6 +6,7 @@ using UnityEngine;
 using UnityEngine.Advertisements;
 using UnityEngine.SceneManagement;
 using Xunit;
+using static Example;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
@@ -32,22 +33,9 @@ public class GameTests
 
     private static Player Player => Controller.player.GetComponent<Player>();
 
-    private static Point Sweet => Engine.scene.Select(g => g.GetComponent<Point>()).FirstOrDefault(p => p != null);
-
-    private static List<GameObject> Balls => Engine.scene.Where(g => g.tag == "Pelotas").ToList();
-
     private static void Run(params string[] commands)
     {
         foreach (var command in commands) Example.Execute(command);
-    }
-
-    private static Vector2 CellOf(Component component)
-    {
-        for (int row = 0; row < 3; row++)
-            for (int column = 0; column < 3; column++)
-                if (Costantes.tablero[row, column].x == component.transform.position.x && Costantes.tablero[row, column].y == component.transform.position.y)
-                    return new Vector2(row, column);
-        return new Vector2(-1, -1);
     }
 
     private static void GoTo(Vector2 cell)
