@@ -114,7 +114,8 @@ public class GameController : MonoBehaviour
                 this.textLevels.gameObject.GetComponent<TextMesh>().text = "Level " + GameStatus.level;
                 this.textLevels.gameObject.GetComponent<Animation>().Play();
                 // Stops the previous level's self-restarting coroutines, so the old pattern does
-                // not keep firing alongside the new one.
+                // not keep firing alongside the new one. Staggered launches run on their balls and
+                // go on.
                 StopAllCoroutines();
                 this.LevelController();
             } else
@@ -416,9 +417,9 @@ public class GameController : MonoBehaviour
         GameController.Anidar(go1, salida1);
         GameController.Anidar(go2, salida);
 
-        StartCoroutine(this.lanzarBola(go.GetComponent<Ball>(), salida.GetComponent<Salida>(), speed, 0));
-        StartCoroutine(this.lanzarBola(go1.GetComponent<Ball>(), salida1.GetComponent<Salida>(), speed, (timeBetweenBalls)));
-        StartCoroutine(this.lanzarBola(go2.GetComponent<Ball>(), salida.GetComponent<Salida>(), speed, (timeBetweenBalls * 2)));
+        go.GetComponent<Ball>().StartCoroutine(this.lanzarBola(go.GetComponent<Ball>(), salida.GetComponent<Salida>(), speed, 0));
+        go1.GetComponent<Ball>().StartCoroutine(this.lanzarBola(go1.GetComponent<Ball>(), salida1.GetComponent<Salida>(), speed, (timeBetweenBalls)));
+        go2.GetComponent<Ball>().StartCoroutine(this.lanzarBola(go2.GetComponent<Ball>(), salida.GetComponent<Salida>(), speed, (timeBetweenBalls * 2)));
 
         if (GameStatus.level == 5 || GameStatus.level == 12 || GameStatus.level == 19 || GameStatus.level == 26 || GameStatus.level == 33 || GameStatus.level == 40)
         {
@@ -462,12 +463,12 @@ public class GameController : MonoBehaviour
         GameController.Anidar(go4, salida1);
         GameController.Anidar(go5, salida);
 
-        StartCoroutine(this.lanzarBola(go.GetComponent<Ball>(), salida.GetComponent<Salida>(), speed, 0));
-        StartCoroutine(this.lanzarBola(go1.GetComponent<Ball>(), salida1.GetComponent<Salida>(), speed, (timeBetweenBalls)));
-        StartCoroutine(this.lanzarBola(go2.GetComponent<Ball>(), salida2.GetComponent<Salida>(), speed, (timeBetweenBalls * 2)));
-        StartCoroutine(this.lanzarBola(go3.GetComponent<Ball>(), salida2.GetComponent<Salida>(), speed, (timeBetweenBalls * 3)));
-        StartCoroutine(this.lanzarBola(go4.GetComponent<Ball>(), salida1.GetComponent<Salida>(), speed, (timeBetweenBalls * 4)));
-        StartCoroutine(this.lanzarBola(go5.GetComponent<Ball>(), salida.GetComponent<Salida>(), speed, (timeBetweenBalls * 5)));
+        go.GetComponent<Ball>().StartCoroutine(this.lanzarBola(go.GetComponent<Ball>(), salida.GetComponent<Salida>(), speed, 0));
+        go1.GetComponent<Ball>().StartCoroutine(this.lanzarBola(go1.GetComponent<Ball>(), salida1.GetComponent<Salida>(), speed, (timeBetweenBalls)));
+        go2.GetComponent<Ball>().StartCoroutine(this.lanzarBola(go2.GetComponent<Ball>(), salida2.GetComponent<Salida>(), speed, (timeBetweenBalls * 2)));
+        go3.GetComponent<Ball>().StartCoroutine(this.lanzarBola(go3.GetComponent<Ball>(), salida2.GetComponent<Salida>(), speed, (timeBetweenBalls * 3)));
+        go4.GetComponent<Ball>().StartCoroutine(this.lanzarBola(go4.GetComponent<Ball>(), salida1.GetComponent<Salida>(), speed, (timeBetweenBalls * 4)));
+        go5.GetComponent<Ball>().StartCoroutine(this.lanzarBola(go5.GetComponent<Ball>(), salida.GetComponent<Salida>(), speed, (timeBetweenBalls * 5)));
 
 
         if (GameStatus.level == 6 || GameStatus.level == 13 || GameStatus.level == 20 || GameStatus.level == 27 || GameStatus.level == 34 || GameStatus.level == 41)
@@ -501,9 +502,9 @@ public class GameController : MonoBehaviour
         GameController.Anidar(go2, salida);
 
 
-        StartCoroutine(this.lanzarBola(go.GetComponent<Ball>(), salida.GetComponent<Salida>(), speed, 0));
-        StartCoroutine(this.lanzarBola(go1.GetComponent<Ball>(), salida.GetComponent<Salida>(), speed, (timeBetweenBalls)));
-        StartCoroutine(this.lanzarBola(go2.GetComponent<Ball>(), salida.GetComponent<Salida>(), speed, (timeBetweenBalls * 2)));
+        go.GetComponent<Ball>().StartCoroutine(this.lanzarBola(go.GetComponent<Ball>(), salida.GetComponent<Salida>(), speed, 0));
+        go1.GetComponent<Ball>().StartCoroutine(this.lanzarBola(go1.GetComponent<Ball>(), salida.GetComponent<Salida>(), speed, (timeBetweenBalls)));
+        go2.GetComponent<Ball>().StartCoroutine(this.lanzarBola(go2.GetComponent<Ball>(), salida.GetComponent<Salida>(), speed, (timeBetweenBalls * 2)));
 
         if (GameStatus.level == 7 || GameStatus.level == 14 || GameStatus.level == 21 || GameStatus.level == 28 || GameStatus.level == 35 || GameStatus.level == 42)
         {
@@ -516,7 +517,7 @@ public class GameController : MonoBehaviour
 
     /// <summary>
     /// Launches a ball that was already docked at its exit, after the given delay, so balls can
-    /// stagger on one exit.
+    /// stagger on one exit. It runs on the ball, so a level change does not leave it docked.
     /// </summary>
     private IEnumerator lanzarBola(Ball ball, Salida salida, float speed, float delay)
     {

@@ -246,6 +246,12 @@ public class GameTests
         var five = Level(5, 4.5f);
         Assert.Equal(new[] { five[0].exit, pairs[1](five[0].exit), five[0].exit }, five.Select(s => s.exit));
         Launches(five, 0, .5f, 1);
+        Level(5, 3.2f);
+        GameStatus.actual_score = 11;
+        Run("wait 0.1");
+        GameStatus.actual_score = 20;
+        Run("wait 1.5");
+        Assert.DoesNotContain(Balls, b => b.transform.position.Equals(b.transform.parent.position));
 
         var six = Level(6, 8.5f);
         int last = six[0].exit;
