@@ -92,7 +92,7 @@ public class GameController : MonoBehaviour
                 // soon as it spawns.
                 do
                 {
-                    pos = new Vector2(Random.Range(0, 3), Random.Range(0, 3));
+                    pos = new Vector2(Random.Range(0, Costantes.MAX_ROWS), Random.Range(0, Costantes.MAX_COLUMNS));
 
                 } while (pos == this.player.gameObject.GetComponent<Player>().GetPosActual());
 

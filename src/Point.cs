@@ -94,8 +94,7 @@ public class Point : MonoBehaviour
             // run.
             if (this.typepoint != GameStatus.ObjectsPoints.Vegetal)
             {
-                GameObject obMas = null;
-                obMas = Instantiate(this.mas1);
+                GameObject obMas = Instantiate(this.mas1);
 
 
                 obMas.transform.parent = this.transform.parent;
@@ -171,7 +170,7 @@ public class Point : MonoBehaviour
         {
             do
             {
-                aux = new Vector2(Random.Range(0, 3), Random.Range(0, 3));
+                aux = new Vector2(Random.Range(0, Costantes.MAX_ROWS), Random.Range(0, Costantes.MAX_COLUMNS));
             } while (aux == this.position || aux == this.player.GetPosActual());
 
 
