@@ -11,7 +11,7 @@ using static Example;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>
-/// The jobs, played through the example program's Game scene, frames, input and clicks.
+/// What the game does, played through the example program's Game scene, frames, input and clicks.
 /// </summary>
 public class GameTests
 {
